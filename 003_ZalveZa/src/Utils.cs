@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using WorldServerLibrary;
+using WorldServerLibrary.Exceptions;
+using WorldServerLibrary.Model;
+
+namespace ZalveZa
+{
+    /// <summary>
+    /// Sets up the world, reads the leaflet text into goals and copies fresh creature state into
+    /// the agent's own creature object.
+    /// </summary>
+    public class Utils
+    {
+        public enum ColorsType
+        {
+            Red,
+            Green,
+            Blue,
+            Yellow,
+            Magenta,
+            White
+        };
+
+        public IList<Goal> GoalsList = new List<Goal>();
+        public String[] ColorList = new String[]{"Red","Green","Blue","Yellow","Magenta","White"};
+
+        public Utils() { }
+        public Boolean StartWorld(WorldServerLibrary.WorldServer world)
+        {
+            try
+            {
+                if (world != null && (world.IsConnected == true))
+                {
+                    // Create limits for the world
+                    world.NewBrick(4, 0, 0, 10, 600);
+                    world.NewBrick(4, 0, 0, 800, 10);
+                    world.NewBrick(4, 790, 0, 800, 600);
+                    world.NewBrick(4, 0, 590, 800, 600);
+
+                    // Seeded from the current millisecond, so layouts differ between runs and only
+                    // 1000 seeds are possible.
+                    Random r = new Random(DateTime.Now.Millisecond);
+                    int randX = 0, randY = 0;
+                    for (int j = 0; j < ColorList.Length; j++)
+                    {
+                        // Five jewels per color index, six colors, gives 30 jewels; coordinates
+                        // stay at least 60 units clear of the walls.
+                        for (int i = 0; i < 5; i++)
+                        {
+                            randX = r.Next(70, 740);
+                            randY = r.Next(70, 540);
+                            world.NewJewel(j, randX, randY);
+                        }
+                    }
+                    for (int i = 0; i < 3; i++)
+                    {
+                        randX = r.Next(70, 740);
+                        randY = r.Next(70, 540);
+                        // Three food items of type 0 are scattered in the same inner area.
+                        world.NewFood(0, randX, randY);
+                    }
+
+                }
+            }
+            catch (WorldServerInvalidArgument exc)
+            {
+                Console.Out.WriteLine(String.Format("[ERROR] Invalid Argument: {0}\n", exc.Message));
+                return (false);
+            }
+            catch (WorldServerConnectionError exc)
+            {
+                Console.Out.WriteLine(String.Format("[ERROR] Is is not possible to connect to server: {0}\n", exc.Message));
+                return (false);
+            }
+            catch (Exception exc)
+            {
+                Console.Out.WriteLine(String.Format("[ERROR] Unknown Error: {0}\n", exc.Message));
+                return (false);
+            }
+            return (true);
+        }
+
+
+
+        public Boolean SetLeaflet(Creature oss, String leaflet = null)
+        {
+            // A null or blank leaflet leaves GoalsList unchanged but still returns true.
+            if (!String.IsNullOrWhiteSpace(leaflet)) 
+            {
+                String[] trei = leaflet.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                for (int i = 0; i < trei.Length; i++)
+                    if (trei[i].Equals("Red") ||
+                        trei[i].Equals("Blue") ||
+                        trei[i].Equals("Green") ||
+                        trei[i].Equals("Magenta") ||
+                        trei[i].Equals("White") ||
+                        trei[i].Equals("Yellow") )
+                    {
+                        Goal goalAux = new Goal();
+                        goalAux.Color = trei[i];
+                        // Each color word must be followed by its count; a color as the last token
+                        // throws IndexOutOfRangeException and a non-numeric count throws
+                        // FormatException.
+                        goalAux.NumRequest = Convert.ToInt32(trei[i + 1]);
+                        GoalsList.Add(goalAux);
+                    }
+            }
+
+            Console.Out.WriteLine("\n The leaflet is: "+ leaflet );
+            return (true);
+        }
+
+
+
+
+        public bool UpdateCreature(Creature oss, IList<Thing> objetos)
+        {
+            // Assumes the first element is a Creature; a null list or a different type at index 0
+            // throws.
+            Creature newCreature = objetos[0] as Creature;
+            
+            oss.CategoryId = newCreature.CategoryId;
+            oss.Fuel = newCreature.Fuel;
+            oss.HasLeaflet = newCreature.HasLeaflet;
+            oss.index = newCreature.index;
+            oss.IsOccluded = newCreature.IsOccluded;
+            oss.LeafletList = newCreature.LeafletList;
+            oss.Material = newCreature.Material;
+            oss.MotorSystem = newCreature.MotorSystem;
+            oss.Name = newCreature.Name;
+            oss.NumberOfLeaflets = newCreature.NumberOfLeaflets;
+            oss.Pitch = newCreature.Pitch;
+            oss.Reward = newCreature.Reward;
+            oss.Size = newCreature.Size;
+            oss.Speed = newCreature.Speed;
+            oss.Wheel = newCreature.Wheel;
+            oss.X1 = newCreature.X1;
+            oss.X2 = newCreature.X2;
+            oss.Y1 = newCreature.Y1;
+            oss.Y2 = newCreature.Y2; 
+
+            // Each knapsack item counts toward at most one unfinished goal of its color, the first
+            // found across leaflets.
+            foreach (Thing oneThing in oss.knapsack)
+            {
+                Boolean counted = false;
+                foreach (Leaflet oneLeaflet in oss.LeafletList)
+                {
+                    foreach (Goal g in oneLeaflet.GoalsList)
+                        if (!g.completed)
+                            if (g.Color.Trim().Equals(oneThing.Material.Color.Trim()))
+                        {
+                            // NumStack is not reset here, so every call adds the whole knapsack
+                            // again; a goal closes only when the count equals NumRequest exactly.
+                            g.NumStack = g.NumStack + 1;
+                            if (g.NumStack == g.NumRequest) {
+                                g.completed = true;
+                            }
+                           counted = true;
+                           break;
+                        }
+                    if (counted)
+                        break;
+                }
+            }
+            // True only when every goal of every leaflet is complete; with no leaflets or goals it
+            // is true at once.
+            Boolean flag = true;
+            foreach (Leaflet oneLeaflet in oss.LeafletList)
+                foreach (Goal g in oneLeaflet.GoalsList)
+                    if (!g.completed)
+                        flag = false;
+            return flag;
+        }
+    }
+}
