@@ -7,11 +7,7 @@ using Clarion;
 using Clarion.Framework;
 using Clarion.Framework.Core;
 using Clarion.Framework.Templates;
-using Clarion.Framework.Core.Serialization;
-using CLARIONLibrary.SEntity;
-using CLARIONLibrary.SMathematic;
 using WorldServerLibrary;
-using WorldServerLibrary.Util;
 
 namespace WorldServerAgent
 {

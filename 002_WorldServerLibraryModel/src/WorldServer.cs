@@ -39,6 +39,7 @@ namespace WorldServerLibrary
             try
             {
                 client = new TcpClient(host, port);
+                client.NoDelay = true;
                 reader = new StreamReader(client.GetStream());
                 writer = new StreamWriter(client.GetStream());
                 writer.NewLine = "\n";

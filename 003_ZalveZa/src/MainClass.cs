@@ -116,9 +116,9 @@ namespace ZalveZa
             if (worldServer != null && (worldServer.IsConnected == true))
                 switch (externalAction) 
                 {
-                    case ClarionAgentActionType.DoNothing:
+                    case ClarionAgentActionType.DO_NOTHING:
                         break;
-                    case ClarionAgentActionType.TurnLeft:
+                    case ClarionAgentActionType.ROTATE_CLOCKWISE:
                         // Each left turn adds about 0.00314 rad (pi/1000) to the current heading,
                         // then wraps it back into -pi to pi.
                         double k =  prad + 0.0031415926535897933;
@@ -128,22 +128,22 @@ namespace ZalveZa
                             k += (2.0 * Math.PI);
                         worldServer.SendSetAngle(creatureId, 0.0, 0.0, k);
                         break;
-                    case ClarionAgentActionType.DoForward:
+                    case ClarionAgentActionType.GO_AHEAD:
                         // Moving forward keeps the current heading and sets both wheel speeds to
                         // 2.0.
                         worldServer.SendSetAngle(creatureId, 2.0, 2.0, prad);
                         break;
-                    case ClarionAgentActionType.GoToCenter:
+                    case ClarionAgentActionType.GO_TO_JEWEL:
                         worldServer.SendSetGoTo(creatureId, 2.0, 2.0, (double)agent.param[0], (double)agent.param[1]);
                         break;
-                    case ClarionAgentActionType.GoFood:
+                    case ClarionAgentActionType.GO_TO_FOOD:
                         worldServer.SendSetGoTo(creatureId, 2.0, 2.0, (double)agent.param_food[0], (double)agent.param_food[1]);
                         // Eating is requested only when the third food parameter is under 25.0, so
                         // the agent keeps approaching until then.
                         if (agent.param_food[2] < 25.0)
                             worldServer.SendEatIt(creatureId, agent.foodName);
                         break;
-                    case ClarionAgentActionType.SackIt:
+                    case ClarionAgentActionType.SACK_IT:
                         String Receved = worldServer.SendSackIt(creatureId, agent.SackItItem.Name);
                         if(Receved.Length > 0)
                         {
