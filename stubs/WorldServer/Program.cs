@@ -232,7 +232,7 @@ namespace WorldServerStub
             if (dx == 0 && dy == 0)
                 return true;
             double off = Math.IEEERemainder(Math.Atan2(dy, dx) - creature.Pitch, 2 * Math.PI);
-            return Math.Abs(off) <= CameraHalfAngle && Distance(creature, thing) <= CameraRange;
+            return Math.Abs(off) <= CameraHalfAngle && Math.Sqrt(dx * dx + dy * dy) <= CameraRange;
         }
 
         // From the creature to the thing's nearest point.
