@@ -60,7 +60,7 @@ namespace WorldServerAgent
         public double[] param = new double[4];
         public double[] param_food = new double[4];
         public string foodName = "";
-        public Creature Oss = new Creature();
+        public Creature Creature = new Creature();
 
 		//Constants - used by the Clarion agent's dimensional structure
 		private string SENSOR_VISUAL_DIMENSION = "VisualSensor";
@@ -232,7 +232,7 @@ namespace WorldServerAgent
 
             CurrentAgent.Commit(fixedRuleGoToFood);
 
-            SupportCalculator FixedRuleDelegateSackIt = this.FixedRuleDelegateSackIt;
+            SupportCalculator FixedRuleDelegateSackIt = FixedRuleDelegateToSackIt;
             FixedRule fixedRuleSackIt = AgentInitializer.InitializeActionRule<FixedRule>(
                     CurrentAgent,
                     FixedRule.Factory,
@@ -268,11 +268,11 @@ namespace WorldServerAgent
             // Any category 1 item within 35, inclusive, overrides everything else. Wall-ahead at
             // maximum selects ROTATE_CLOCKWISE, and SackItItem, param and param_food keep their
             // previous values.
-            bool HasSomeFood = sensorialInformation
+            bool HasSomeWall = sensorialInformation
                           .Where(item => item.CategoryId == 1 && item.DistanceToCreature <= 35)
                           .Any();
 
-            if(HasSomeFood){
+            if(HasSomeWall){
                 perception.Add(InputSackIt, CurrentAgent.Parameters.MIN_ACTIVATION);
                 perception.Add(InputFoodAhead, CurrentAgent.Parameters.MIN_ACTIVATION);
                 perception.Add(InputJewel, CurrentAgent.Parameters.MIN_ACTIVATION);
@@ -296,7 +296,7 @@ namespace WorldServerAgent
                         perception.Add(InputJewel, CurrentAgent.Parameters.MIN_ACTIVATION);
 
                         return perception;
-                    } else if (item.CategoryId == 21 && item.DistanceToCreature <= 35 && Oss.Fuel >= 450){
+                    } else if (item.CategoryId == 21 && item.DistanceToCreature <= 35 && Creature.Fuel >= 450){
                         perception.Add(InputWallAhead, CurrentAgent.Parameters.MAX_ACTIVATION);
                         perception.Add(InputSackIt, CurrentAgent.Parameters.MIN_ACTIVATION);
                         perception.Add(InputJewel, CurrentAgent.Parameters.MIN_ACTIVATION);
@@ -316,9 +316,9 @@ namespace WorldServerAgent
                     }
                 }
                 // This threshold must match the 450 in the branch above, or an item within 35
-                // could be neither avoided nor sought. Oss.Fuel is only read in this class, never
+                // could be neither avoided nor sought. Creature.Fuel is only read in this class, never
                 // assigned.
-                if (Oss.Fuel  < 450)
+                if (Creature.Fuel  < 450)
                 {
                     if (food.Count > 0)
                     {
@@ -390,7 +390,7 @@ namespace WorldServerAgent
 		}
 
 
-        private double FixedRuleDelegateSackIt(ActivationCollection CurrentInput, Rule Target)
+        private double FixedRuleDelegateToSackIt(ActivationCollection CurrentInput, Rule Target)
         {
             // Wall-ahead is checked first so turning away takes priority over sacking.
             if (CurrentInput.Contains(InputWallAhead, CurrentAgent.Parameters.MAX_ACTIVATION))

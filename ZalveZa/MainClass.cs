@@ -39,9 +39,9 @@ namespace ZalveZa
                 {
                     Console.Out.WriteLine("[SUCCESS] " + result + "\n");
                     worldServer.NewCreature(400, 200, 0, out creatureId, out creatureName);
-                    agent.Oss.Name = creatureId;
-                    agent.Oss.LongName = creatureName;
-                    Console.Out.WriteLine("Creature created ID: " + agent.Oss.Name + "Name: " + agent.Oss.LongName);
+                    agent.Creature.Name = creatureId;
+                    agent.Creature.LongName = creatureName;
+                    Console.Out.WriteLine("Creature created ID: " + agent.Creature.Name + "Name: " + agent.Creature.LongName);
                     // If world setup fails, the agent is never started.
                     if (!utils.StartWorld(worldServer))
                         return;
@@ -50,7 +50,7 @@ namespace ZalveZa
                         worldServer.SendStartCamera(creatureId);
                         worldServer.SendStartCreature(creatureId);
                         String leaflet = worldServer.SendLeaflet();
-                        utils.SetLeaflet(agent.Oss, leaflet);
+                        utils.SetLeaflet(agent.Creature, leaflet);
                     }
                     agent.Run();
                     Console.Out.WriteLine("Running Simulation ...\n");
@@ -94,14 +94,14 @@ namespace ZalveZa
                     prad += (2.0 * Math.PI);
             }
             // Runs even when the server is disconnected, so objetos can be null here.
-            if (utils.UpdateCreature(agent.Oss, objetos)){
+            if (utils.UpdateCreature(agent.Creature, objetos)){
                 Console.Out.WriteLine("GOALS COMPLETED !!!");
                 Console.Out.WriteLine("--------------------------");
                 Console.Out.WriteLine("THE GAME IS OVER !!!");
                 Console.Out.WriteLine("--------------------------");
                 // Sending the creature's current position as the target with zero wheel speeds
                 // stops it where it stands.
-                worldServer.SendSetGoTo(creatureId, 0.0, 0.0, agent.Oss.X1, agent.Oss.Y1);
+                worldServer.SendSetGoTo(creatureId, 0.0, 0.0, agent.Creature.X1, agent.Creature.Y1);
                 agent.Abort(false);
            }
             return objetos;
@@ -121,7 +121,7 @@ namespace ZalveZa
                     case ClarionAgentActionType.ROTATE_CLOCKWISE:
                         // Each left turn adds about 0.00314 rad (pi/1000) to the current heading,
                         // then wraps it back into -pi to pi.
-                        double k =  prad + 0.0031415926535897933;
+                        double k =  prad + Math.PI / 1000.0;
                         while (k > Math.PI)
                             k -= (2.0 * Math.PI);
                         while (k < -Math.PI)
@@ -134,26 +134,26 @@ namespace ZalveZa
                         worldServer.SendSetAngle(creatureId, 2.0, 2.0, prad);
                         break;
                     case ClarionAgentActionType.GO_TO_JEWEL:
-                        worldServer.SendSetGoTo(creatureId, 2.0, 2.0, (double)agent.param[0], (double)agent.param[1]);
+                        worldServer.SendSetGoTo(creatureId, 2.0, 2.0, agent.param[0], agent.param[1]);
                         break;
                     case ClarionAgentActionType.GO_TO_FOOD:
-                        worldServer.SendSetGoTo(creatureId, 2.0, 2.0, (double)agent.param_food[0], (double)agent.param_food[1]);
+                        worldServer.SendSetGoTo(creatureId, 2.0, 2.0, agent.param_food[0], agent.param_food[1]);
                         // Eating is requested only when the third food parameter is under 25.0, so
                         // the agent keeps approaching until then.
                         if (agent.param_food[2] < 25.0)
                             worldServer.SendEatIt(creatureId, agent.foodName);
                         break;
                     case ClarionAgentActionType.SACK_IT:
-                        String Receved = worldServer.SendSackIt(creatureId, agent.SackItItem.Name);
-                        if(Receved.Length > 0)
+                        String received = worldServer.SendSackIt(creatureId, agent.SackItItem.Name);
+                        if(received.Length > 0)
                         {
                             // An empty reply adds nothing; a reply equal to the previous one is
                             // skipped so the same item is not added to the knapsack twice.
-                            if (!Receved.Equals(aux))
+                            if (!received.Equals(aux))
                             {
                                 agent.SackItItem.Name = agent.SackItItem.Name.Trim();
-                                agent.Oss.knapsack.Add(agent.SackItItem);
-                                aux = Receved;
+                                agent.Creature.knapsack.Add(agent.SackItItem);
+                                aux = received;
                             }
 
                             

@@ -83,26 +83,26 @@ namespace ZalveZa
 
 
 
-        public Boolean SetLeaflet(Creature oss, String leaflet = null)
+        public Boolean SetLeaflet(Creature creature, String leaflet = null)
         {
             // A null or blank leaflet leaves GoalsList unchanged but still returns true.
             if (!String.IsNullOrWhiteSpace(leaflet)) 
             {
-                String[] trei = leaflet.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                for (int i = 0; i < trei.Length; i++)
-                    if (trei[i].Equals("Red") ||
-                        trei[i].Equals("Blue") ||
-                        trei[i].Equals("Green") ||
-                        trei[i].Equals("Magenta") ||
-                        trei[i].Equals("White") ||
-                        trei[i].Equals("Yellow") )
+                String[] words = leaflet.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                for (int i = 0; i < words.Length; i++)
+                    if (words[i].Equals("Red") ||
+                        words[i].Equals("Blue") ||
+                        words[i].Equals("Green") ||
+                        words[i].Equals("Magenta") ||
+                        words[i].Equals("White") ||
+                        words[i].Equals("Yellow") )
                     {
                         Goal goalAux = new Goal();
-                        goalAux.Color = trei[i];
+                        goalAux.Color = words[i];
                         // Each color word must be followed by its count; a color as the last token
                         // throws IndexOutOfRangeException and a non-numeric count throws
                         // FormatException.
-                        goalAux.NumRequest = Convert.ToInt32(trei[i + 1]);
+                        goalAux.NumRequest = Convert.ToInt32(words[i + 1]);
                         GoalsList.Add(goalAux);
                     }
             }
@@ -114,38 +114,38 @@ namespace ZalveZa
 
 
 
-        public bool UpdateCreature(Creature oss, IList<Thing> objetos)
+        public bool UpdateCreature(Creature creature, IList<Thing> objetos)
         {
             // Assumes the first element is a Creature; a null list or a different type at index 0
             // throws.
             Creature newCreature = objetos[0] as Creature;
             
-            oss.CategoryId = newCreature.CategoryId;
-            oss.Fuel = newCreature.Fuel;
-            oss.HasLeaflet = newCreature.HasLeaflet;
-            oss.index = newCreature.index;
-            oss.IsOccluded = newCreature.IsOccluded;
-            oss.LeafletList = newCreature.LeafletList;
-            oss.Material = newCreature.Material;
-            oss.MotorSystem = newCreature.MotorSystem;
-            oss.Name = newCreature.Name;
-            oss.NumberOfLeaflets = newCreature.NumberOfLeaflets;
-            oss.Pitch = newCreature.Pitch;
-            oss.Reward = newCreature.Reward;
-            oss.Size = newCreature.Size;
-            oss.Speed = newCreature.Speed;
-            oss.Wheel = newCreature.Wheel;
-            oss.X1 = newCreature.X1;
-            oss.X2 = newCreature.X2;
-            oss.Y1 = newCreature.Y1;
-            oss.Y2 = newCreature.Y2; 
+            creature.CategoryId = newCreature.CategoryId;
+            creature.Fuel = newCreature.Fuel;
+            creature.HasLeaflet = newCreature.HasLeaflet;
+            creature.index = newCreature.index;
+            creature.IsOccluded = newCreature.IsOccluded;
+            creature.LeafletList = newCreature.LeafletList;
+            creature.Material = newCreature.Material;
+            creature.MotorSystem = newCreature.MotorSystem;
+            creature.Name = newCreature.Name;
+            creature.NumberOfLeaflets = newCreature.NumberOfLeaflets;
+            creature.Pitch = newCreature.Pitch;
+            creature.Reward = newCreature.Reward;
+            creature.Size = newCreature.Size;
+            creature.Speed = newCreature.Speed;
+            creature.Wheel = newCreature.Wheel;
+            creature.X1 = newCreature.X1;
+            creature.X2 = newCreature.X2;
+            creature.Y1 = newCreature.Y1;
+            creature.Y2 = newCreature.Y2; 
 
             // Each knapsack item counts toward at most one unfinished goal of its color, the first
             // found across leaflets.
-            foreach (Thing oneThing in oss.knapsack)
+            foreach (Thing oneThing in creature.knapsack)
             {
                 Boolean counted = false;
-                foreach (Leaflet oneLeaflet in oss.LeafletList)
+                foreach (Leaflet oneLeaflet in creature.LeafletList)
                 {
                     foreach (Goal g in oneLeaflet.GoalsList)
                         if (!g.completed)
@@ -167,7 +167,7 @@ namespace ZalveZa
             // True only when every goal of every leaflet is complete; with no leaflets or goals it
             // is true at once.
             Boolean flag = true;
-            foreach (Leaflet oneLeaflet in oss.LeafletList)
+            foreach (Leaflet oneLeaflet in creature.LeafletList)
                 foreach (Goal g in oneLeaflet.GoalsList)
                     if (!g.completed)
                         flag = false;

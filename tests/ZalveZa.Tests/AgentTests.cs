@@ -25,7 +25,7 @@ namespace ZalveZa.Tests
         private static ClarionAgent Agent(double fuel)
         {
             ClarionAgent agent = new ClarionAgent();
-            agent.Oss.Fuel = fuel;
+            agent.Creature.Fuel = fuel;
             return agent;
         }
 
