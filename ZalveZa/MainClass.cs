@@ -22,7 +22,7 @@ namespace ZalveZa
         private WorldServerLibrary.WorldServer worldServer = null;
         private string creatureId = String.Empty;
         private string creatureName = String.Empty;
-        private String aux = "";
+        private String lastSackReply = "";
 
         public MainClass()
         {
@@ -121,12 +121,12 @@ namespace ZalveZa
                     case ClarionAgentActionType.ROTATE_CLOCKWISE:
                         // Each left turn adds about 0.00314 rad (pi/1000) to the current heading,
                         // then wraps it back into -pi to pi.
-                        double k =  prad + Math.PI / 1000.0;
-                        while (k > Math.PI)
-                            k -= (2.0 * Math.PI);
-                        while (k < -Math.PI)
-                            k += (2.0 * Math.PI);
-                        worldServer.SendSetAngle(creatureId, 0.0, 0.0, k);
+                        double angle =  prad + Math.PI / 1000.0;
+                        while (angle > Math.PI)
+                            angle -= (2.0 * Math.PI);
+                        while (angle < -Math.PI)
+                            angle += (2.0 * Math.PI);
+                        worldServer.SendSetAngle(creatureId, 0.0, 0.0, angle);
                         break;
                     case ClarionAgentActionType.GO_AHEAD:
                         // Moving forward keeps the current heading and sets both wheel speeds to
@@ -149,11 +149,11 @@ namespace ZalveZa
                         {
                             // An empty reply adds nothing; a reply equal to the previous one is
                             // skipped so the same item is not added to the knapsack twice.
-                            if (!received.Equals(aux))
+                            if (!received.Equals(lastSackReply))
                             {
                                 agent.SackItItem.Name = agent.SackItItem.Name.Trim();
                                 agent.Creature.knapsack.Add(agent.SackItItem);
-                                aux = received;
+                                lastSackReply = received;
                             }
 
                             

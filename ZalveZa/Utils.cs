@@ -97,13 +97,13 @@ namespace ZalveZa
                         words[i].Equals("White") ||
                         words[i].Equals("Yellow") )
                     {
-                        Goal goalAux = new Goal();
-                        goalAux.Color = words[i];
+                        Goal goal = new Goal();
+                        goal.Color = words[i];
                         // Each color word must be followed by its count; a color as the last token
                         // throws IndexOutOfRangeException and a non-numeric count throws
                         // FormatException.
-                        goalAux.NumRequest = Convert.ToInt32(words[i + 1]);
-                        GoalsList.Add(goalAux);
+                        goal.NumRequest = Convert.ToInt32(words[i + 1]);
+                        GoalsList.Add(goal);
                     }
             }
 
